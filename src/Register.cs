@@ -1,0 +1,65 @@
+using System;
+using Microsoft.Win32;
+
+namespace EPOWSMetastorm
+{
+    /// <summary>
+    /// DLL, which comunicate with Windows registry of Metastorm installation disk
+    /// it's read some valeus keys value
+    /// </summary>
+    public class Register
+    {
+        /// <summary>
+        /// Returns the engine's JScriptLib folder from HKLM. On any failure it returns a fixed
+        /// message instead of throwing, so callers have to compare the text.
+        /// </summary>
+        public static string LoadMetastormFolder()
+        {
+            try
+            {
+                RegistryKey r;
+                string path = "";
+                // Opening the key as writable requires write access to HKLM. Without it, the open
+                // throws and the method returns the message.
+                r = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Metastorm\e-work\Engine", true);                
+                path = r.GetValue(@"JScriptLib").ToString();
+                //cut IQ file name 
+                if (path.IndexOf(";") >-1)
+                {
+                    path = path.Substring(0, path.Length - path.IndexOf(";") - 1);
+                }
+                return path;
+            }
+            catch (Exception exp)
+            {
+                return "Not recognized engine path, please corrent manualy.";
+            }           
+        }
+        ///<summary>Return name of database type for metastorm  registry Oracle or SQL Server</summary>
+        public static string LoadMetastormDatabaseType()
+        {
+            try
+            {
+                RegistryKey r;
+                string DBtype = "";
+                r = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Metastorm\e-work\Engine\Database Connectors", true);                
+                DBtype = r.GetValue(@"Current").ToString();
+                //return correct name
+                if (DBtype.ToUpper().IndexOf("ORACLE")>-1)
+                {
+                    return "Oracle";
+                }
+                if (DBtype.ToUpper().IndexOf("SQL") >-1)
+                {
+                    return "MS SQL Server";
+                }
+                return DBtype;
+
+            }
+            catch (Exception exp)
+            {
+                return "Not recognized database type.";
+            }
+        }
+    }
+}
