@@ -26,7 +26,7 @@ namespace EPOWSMetastorm
                 //cut IQ file name 
                 if (path.IndexOf(";") >-1)
                 {
-                    path = path.Substring(0, path.Length - path.IndexOf(";") - 1);
+                    path = path.Substring(0, path.IndexOf(";"));
                 }
                 return path;
             }

@@ -232,6 +232,7 @@ namespace EPOWSMetastorm
                 RetVal = new string[InnerCountLevel1, InnerCountLevel2];
                 for (int i = 0; i <= InnerCountLevel1 - 1; i++)
                 {
+                    int rowShift = 0;
                     for (int j = 0; j <= InnerCountLevel2 - 1; j++)
                     {
                         try
@@ -239,7 +240,7 @@ namespace EPOWSMetastorm
                             // An empty element gives an empty string, not null.
                             if (ResponseNoce.ChildNodes[i].ChildNodes[j].HasChildNodes == false)
                             {
-                                RetVal[i, j] = "";
+                                RetVal[i, j + rowShift] = "";
                                 continue;
                             }
                             // A text first child marks a plain value. Any other first child is
@@ -248,51 +249,53 @@ namespace EPOWSMetastorm
                             {
                                 //Simple type                                
                                 tempStr = ResponseNoce.ChildNodes[i].ChildNodes[j].InnerText;
-                                RetVal[i, j] = tempStr;
+                                RetVal[i, j + rowShift] = tempStr;
                                 continue;
                             }
                             else
                             {
                                 //complex type, add width to the table in size of element                              
                                 int subcount1 = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1;
-                                if (RetVal.GetLength(1) < (InnerCountLevel2 + subcount1))
-                                { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + subcount1); }
+                                if (RetVal.GetLength(1) < (InnerCountLevel2 + rowShift + subcount1))
+                                { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + rowShift + subcount1); }
+                                // columns after a nested element move right by the width it added
+                                int subShift = 0;
                                 for (int k = 0; k <= ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1; k++)
                                 {
                                     try
                                     {
                                         if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].HasChildNodes == false)
                                         {
-                                            RetVal[i, j + k] = "";
+                                            RetVal[i, j + rowShift + k + subShift] = "";
                                             continue;
                                         }
                                         if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[0].Name == "#text")
                                         {
                                             //simple type
                                             tempStr = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].InnerText;
-                                            RetVal[i, j + k] = tempStr;
+                                            RetVal[i, j + rowShift + k + subShift] = tempStr;
                                             continue;
                                         }
                                         else
                                         {
                                             //complex type, add width to the table in size of element                              
                                             int subcount2 = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1;
-                                            if (RetVal.GetLength(1) < (InnerCountLevel2 + subcount1 + subcount2))
-                                            { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + subcount1 + subcount2); }
+                                            if (RetVal.GetLength(1) < (InnerCountLevel2 + rowShift + subcount1 + subShift + subcount2))
+                                            { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + rowShift + subcount1 + subShift + subcount2); }
                                             for (int l = 0; l <= ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1; l++)
                                             {
                                                 try
                                                 {
                                                     if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].HasChildNodes == false)
                                                     {
-                                                        RetVal[i, j + k + l] = "";
+                                                        RetVal[i, j + rowShift + k + subShift + l] = "";
                                                         continue;
                                                     }
                                                     if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].ChildNodes[0].Name == "#text")
                                                     {
                                                         //simple type
                                                         tempStr = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].InnerText;
-                                                        RetVal[i, j + k + l] = tempStr;
+                                                        RetVal[i, j + rowShift + k + subShift + l] = tempStr;
                                                     }
                                                 }
                                                 catch (Exception exp)
@@ -301,25 +304,27 @@ namespace EPOWSMetastorm
                                                     // exception message, so the table always keeps its
                                                     // shape. Callers must tell such text apart from real
                                                     // values.
-                                                    RetVal[i, j + k + l] = exp.Message;
+                                                    RetVal[i, j + rowShift + k + subShift + l] = exp.Message;
                                                     continue;
                                                 }
                                             }
+                                            subShift += subcount2;
                                         }
 
                                     }
                                     catch (Exception exp)
                                     {
-                                        RetVal[i, j + k] = exp.Message;
+                                        RetVal[i, j + rowShift + k + subShift] = exp.Message;
                                         continue;
                                     }
                                 }
+                                rowShift += subcount1 + subShift;
                             }
 
                         }
                         catch (Exception exp)
                         {
-                            RetVal[i, j] = exp.Message;
+                            RetVal[i, j + rowShift] = exp.Message;
                             continue;
                         }
                     }
