@@ -19,10 +19,10 @@ namespace EPOWSMetastorm
             {
                 RegistryKey r;
                 string path = "";
-                // Opening the key as writable requires write access to HKLM. Without it, the open
-                // throws and the method returns the message.
-                r = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Metastorm\e-work\Engine", true);                
+                // Opened read-only, so no write access to HKLM is needed.
+                r = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Metastorm\e-work\Engine");                
                 path = r.GetValue(@"JScriptLib").ToString();
+                r.Close();
                 //cut IQ file name 
                 if (path.IndexOf(";") >-1)
                 {
@@ -42,8 +42,9 @@ namespace EPOWSMetastorm
             {
                 RegistryKey r;
                 string DBtype = "";
-                r = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Metastorm\e-work\Engine\Database Connectors", true);                
+                r = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Metastorm\e-work\Engine\Database Connectors");                
                 DBtype = r.GetValue(@"Current").ToString();
+                r.Close();
                 //return correct name
                 if (DBtype.ToUpper().IndexOf("ORACLE")>-1)
                 {

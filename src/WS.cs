@@ -4,6 +4,7 @@ using EPO;
 using System.Data;
 using System.Data.OleDb;
 using System.Collections;
+using System.Text.RegularExpressions;
 using EPO.UI;
 
 
@@ -13,8 +14,8 @@ namespace EPOWSMetastorm
     {
         /// <summary>
         /// Builds an XML fragment from tab-separated query results. Element names come from the
-        /// SELECT list in SQL, and values come from Data, one line per record. Values go in as text
-        /// without escaping, so a value containing markup changes the output structure.
+        /// SELECT list in SQL, and values come from Data, one line per record. Values are escaped, so
+        /// markup in a value stays text.
         /// </summary>
         public static string CreateXMLfromTable(string TableName, string RowName, string SQL, string Data)
         {
@@ -64,7 +65,7 @@ namespace EPOWSMetastorm
                         }
                         retval = retval + "<" + header[1].Trim() + ">";
                         //Add the value to the field
-                        retval += AL[col].ToString().Trim();
+                        retval += System.Security.SecurityElement.Escape(AL[col].ToString().Trim());
                         retval = retval + "</" + header[1].Trim() + ">";
                         //check for the last record of table type, before switch tio the new type // must see the next field
                         string[] last;
@@ -76,7 +77,7 @@ namespace EPOWSMetastorm
                         }
                         // The group is closed when the next field belongs to another group or is a
                         // plain column. Only adjacent columns of the same group share one wrapper.
-                        if ((col == AL.Count - 1) | (last[0] != header[0]))
+                        if ((col == AL.Count - 1) | (last[0].Trim() != header[0].Trim()))
                         {
                             retval += postfix;
                             postfix_prefix = "";
@@ -91,7 +92,7 @@ namespace EPOWSMetastorm
                         //isimple type
                         retval = retval + "<" + fields[col].ToString().Trim() + ">";
                         //Add the value to the field
-                        retval += AL[col].ToString().Trim();
+                        retval += System.Security.SecurityElement.Escape(AL[col].ToString().Trim());
                         retval = retval + "</" + fields[col].ToString().Trim() + ">";
                     }
                 }
@@ -105,13 +106,13 @@ namespace EPOWSMetastorm
             return retval;
         }
         /// <summary>
-        /// Splits on '\n' into rows and on tab into cells, with every cell trimmed. An empty
-        /// trailing line still becomes a row with one empty cell. A '\r' before the '\n' is removed
-        /// by the trim.
+        /// Splits on '\n' into rows and on tab into cells, with every cell trimmed. Line
+        /// breaks at the end are dropped first, so they add no row. A '\r' before the '\n' is
+        /// removed by the trim.
         /// </summary>
         private static ArrayList ParseData(string Data)
         {
-            string data = Data;
+            string data = Data.TrimEnd('\r', '\n');
             ArrayList columns = new ArrayList();
             ArrayList rows = new ArrayList();
             string[] row = data.Split('\n');
@@ -130,8 +131,8 @@ namespace EPOWSMetastorm
             
         }
         /// <summary>
-        /// Takes the text between the first SELECT and the first FROM, and splits it on commas into
-        /// column names.
+        /// Takes the text between the first SELECT and the first word FROM, and splits it on commas
+        /// into column names.
         /// </summary>
         private static ArrayList ParseSQL(string SQL)
         {
@@ -140,7 +141,7 @@ namespace EPOWSMetastorm
             string strin;
             System.Collections.ArrayList rows = new ArrayList();
             dot1 = SQL.ToUpper().IndexOf("SELECT");
-            dot2 = SQL.ToUpper().IndexOf("FROM");
+            dot2 = Regex.Match(SQL, @"\bFROM\b", RegexOptions.IgnoreCase).Index;
             // The value 6 is the length of "SELECT". The search is case-insensitive, but SELECT
             // must come before FROM.
             strin = SQL.Substring(dot1 + 6, dot2 - dot1 - 6).Trim();
@@ -148,9 +149,9 @@ namespace EPOWSMetastorm
             for(int i=0;i<= retval.Length-1;i++)
             {
                 strin = retval[i];
-                // For an alias, only the text after " AS" is kept. For example, "t.ID AS OrderId"
+                // For an alias, only the text after " AS" and a space is kept. For example, "t.ID AS OrderId"
                 // gives " OrderId", and the caller trims it.
-                dot1 = strin.ToUpper().IndexOf(" AS");
+                dot1 = strin.ToUpper().IndexOf(" AS ");
                 if (dot1 != -1)
                 {
                     strin = strin.Substring(dot1 + 3);
@@ -212,8 +213,9 @@ namespace EPOWSMetastorm
                 myns.AddNamespace("m0", "urn:sap-com:document:sap:rfc:functions");
                 myns.AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
                 myns.AddNamespace("a", "http://tempuri.org");
-                // Adds every namespace declared inside the response, so the prefixes used in Path
-                // resolve against it.
+                // Adds every namespace declared on the root element and inside the response, so the
+                // prefixes used in Path resolve against it.
+                RekurziveNamespaceFind(srcDOC, ref myns);
                 for (int i = 0; i <= srcDOC.ChildNodes.Count - 1; i++)
                 {
                     RekurziveNamespaceFind(srcDOC.ChildNodes[i], ref myns);
@@ -226,8 +228,8 @@ namespace EPOWSMetastorm
                 }
                 ResponseNoce = SelectedNodes[0];
                 InnerCountLevel1 = ResponseNoce.ChildNodes.Count;
-                // The column count comes from the first row only. Rows with more children throw
-                // per cell, and the exception message is stored as that cell's value.
+                // The column count comes from the first row only. Further children of a later row
+                // are not read, and a cell that a shorter row lacks, or that fails, stays null.
                 InnerCountLevel2 = ResponseNoce.ChildNodes[0].ChildNodes.Count;
                 RetVal = new string[InnerCountLevel1, InnerCountLevel2];
                 for (int i = 0; i <= InnerCountLevel1 - 1; i++)
@@ -300,11 +302,9 @@ namespace EPOWSMetastorm
                                                 }
                                                 catch (Exception exp)
                                                 {
-                                                    // A failure is written into the cell as the
-                                                    // exception message, so the table always keeps its
-                                                    // shape. Callers must tell such text apart from real
-                                                    // values.
-                                                    RetVal[i, j + rowShift + k + subShift + l] = exp.Message;
+                                                    // A failed cell stays null, so the table keeps its
+                                                    // shape and no error text passes as a value.
+                                                    RetVal[i, j + rowShift + k + subShift + l] = null;
                                                     continue;
                                                 }
                                             }
@@ -314,7 +314,7 @@ namespace EPOWSMetastorm
                                     }
                                     catch (Exception exp)
                                     {
-                                        RetVal[i, j + rowShift + k + subShift] = exp.Message;
+                                        RetVal[i, j + rowShift + k + subShift] = null;
                                         continue;
                                     }
                                 }
@@ -324,7 +324,7 @@ namespace EPOWSMetastorm
                         }
                         catch (Exception exp)
                         {
-                            RetVal[i, j + rowShift] = exp.Message;
+                            RetVal[i, j + rowShift] = null;
                             continue;
                         }
                     }
@@ -367,8 +367,7 @@ namespace EPOWSMetastorm
                 string valueTemp3;
                 string nodeName;
                 int stop;
-                // Fixed capacity of 99 slots, so at most 49 pairs fit. A further variable
-                // overflows, and the recursion stops quietly with the pairs found so far.
+                // Starts with 99 slots, and ClearValues doubles them whenever a pair would not fit.
                 string[] arr1 = new string[99];
                 TemplateXML = TemplateXML.Replace("xmlns=\"urn:sap-com:document:sap:rfc:functions\"", "xmlns:m0=\"urn:sap-com:document:sap:rfc:functions\"");
                 ResponseXML = ResponseXML.Replace("xmlns=\"urn:sap-com:document:sap:rfc:functions\"", "xmlns:m0=\"urn:sap-com:document:sap:rfc:functions\"");
@@ -390,6 +389,7 @@ namespace EPOWSMetastorm
                 myns.AddNamespace("a", "http://tempuri.org");
                 XmlNode TemplateNode = null;
                 XmlNode ResponseNoce = null;
+                RekurziveNamespaceFind(destDOC, ref myns);
                 for (int i = 0; i <= destDOC.ChildNodes.Count - 1; i++)
                 {
                     RekurziveNamespaceFind(destDOC.ChildNodes[i], ref myns);
@@ -483,6 +483,10 @@ namespace EPOWSMetastorm
                             valueTemp = valueTemp.Replace("[", "");
                             valueTemp = valueTemp.Replace("]", "");
                             nodeName = input.ChildNodes[i].Name;
+                            if (k + 2 > arrayValue.Length)
+                            {
+                                Array.Resize(ref arrayValue, arrayValue.Length * 2);
+                            }
                             arrayValue[k] = valueTemp;
                             arrayValue[k + 1] = FindValue(input.ChildNodes[i], ResponseXMLDocument, mynamespace);
                             k = k + 2;
@@ -538,13 +542,12 @@ namespace EPOWSMetastorm
                 }
                 XmlNode ReturnNode;
                 ReturnNode = ResponseXMLDocument.SelectSingleNode(ReturnValue,mynamespace);
-                // When the path is missing from the response, the resulting exception's message is
-                // returned as the value.
+                // When the path is missing from the response, or cannot be read, the value is null.
                 return ReturnNode.InnerText;
             }
             catch (Exception exp)
             {
-                return exp.Message;
+                return null;
             }
          }
      }

@@ -35,6 +35,9 @@ namespace EPOWSMetastorm.Tests
                 WS.CreateXMLfromTable("ORDERS", "item", sql, data));
             Assert.Equal("<row><A><X>1</X></A><B><Y>2</Y></B></row>",
                 WS.CreateXMLfromTable("", "row", "SELECT A#X, B#Y FROM T", "1\t2"));
+            // a group first in the list, markup in values, ASSET and VALID_FROM columns, FROM on a new line
+            Assert.Equal("<row><Addr><Street>A&amp;B</Street><City>Brno</City></Addr><ASSET_ID>&lt;7&gt;</ASSET_ID><VALID_FROM>2026</VALID_FROM></row>",
+                WS.CreateXMLfromTable("", "row", "SELECT Addr#Street, Addr#City, ASSET_ID, VALID_FROM\nFROM T", "A&B\tBrno\t<7>\t2026"));
         }
 
         [Fact]
@@ -64,6 +67,11 @@ namespace EPOWSMetastorm.Tests
             Assert.Equal(new[] { "2", "High 2", "Praha", "Bob" }, Row(shifted, 1));
             string[,] deep = WS.CreateArray(Orders("<ID>1</ID><ADDR><GEO><LAT>49</LAT><LON>16</LON></GEO><CITY>Brno</CITY></ADDR><NAME>Alice</NAME>"), OrdersPath);
             Assert.Equal(new[] { "1", "49", "16", "Brno", "Alice" }, Row(deep, 0));
+
+            // a prefix declared on the root element
+            string[,] env = WS.CreateArray(Orders("<ID>1</ID>").Replace("soap:", "env:").Replace("xmlns:soap", "xmlns:env"),
+                OrdersPath.Replace("soap:", "env:"));
+            Assert.Equal(new[] { "1" }, Row(env, 0));
         }
 
         [Fact]
@@ -91,9 +99,21 @@ namespace EPOWSMetastorm.Tests
             string response = template.Replace("[ORDER-NUMBER]", "4711").Replace("[CUSTOMER]", "Alice")
                 .Replace("<STATUS>[STATUS]</STATUS>", "");
             string[] pairs = WS.Reparse(template, response);
-            Assert.Equal(new[] { "ORDER-NUMBER", "4711", "CUSTOMER", "Alice", "STATUS", pairs[5] }, pairs);
-            // a path missing from the response gives the error text as its value
-            Assert.StartsWith("Object reference not set", pairs[5]);
+            // a path missing from the response gives no value
+            Assert.Equal(new[] { "ORDER-NUMBER", "4711", "CUSTOMER", "Alice", "STATUS", null }, pairs);
+            // a prefix declared on the root element
+            Assert.Equal(new[] { "ORDER-NUMBER", "4711", "CUSTOMER", "Alice", "STATUS", null },
+                WS.Reparse(template.Replace("soap:", "env:").Replace("xmlns:soap", "xmlns:env"),
+                    response.Replace("soap:", "env:").Replace("xmlns:soap", "xmlns:env")));
+
+            // more than 49 variables
+            string many = "<R>";
+            for (int i = 0; i < 50; i++)
+            {
+                many += "<V" + i + ">[V" + i + "]</V" + i + ">";
+            }
+            string[] all = WS.Reparse(many + "</R>", many.Replace("[", "").Replace("]", "") + "</R>");
+            Assert.Equal(new[] { "V49", "V49" }, new[] { all[98], all[99] });
         }
     }
 }
