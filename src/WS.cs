@@ -202,7 +202,7 @@ namespace EPOWSMetastorm
                 XmlDocument srcDOC;
                 srcDOC = new XmlDocument();
                 srcDOC.LoadXml(ResponseXML);
-                XmlNode ResponseNoce = null;
+                XmlNode ResponseNode = null;
                 //Detection of root element
                 XmlNode RootElement = null;
                 XmlNamespaceManager myns;
@@ -215,10 +215,10 @@ namespace EPOWSMetastorm
                 myns.AddNamespace("a", "http://tempuri.org");
                 // Adds every namespace declared on the root element and inside the response, so the
                 // prefixes used in Path resolve against it.
-                RekurziveNamespaceFind(srcDOC, ref myns);
+                RecursiveNamespaceFind(srcDOC, ref myns);
                 for (int i = 0; i <= srcDOC.ChildNodes.Count - 1; i++)
                 {
-                    RekurziveNamespaceFind(srcDOC.ChildNodes[i], ref myns);
+                    RecursiveNamespaceFind(srcDOC.ChildNodes[i], ref myns);
                 }
                 XmlNodeList SelectedNodes;
                 SelectedNodes = srcDOC.SelectNodes(Path, myns);
@@ -226,11 +226,11 @@ namespace EPOWSMetastorm
                 {
                     return null;
                 }
-                ResponseNoce = SelectedNodes[0];
-                InnerCountLevel1 = ResponseNoce.ChildNodes.Count;
+                ResponseNode = SelectedNodes[0];
+                InnerCountLevel1 = ResponseNode.ChildNodes.Count;
                 // The column count comes from the first row only. Further children of a later row
                 // are not read, and a cell that a shorter row lacks, or that fails, stays null.
-                InnerCountLevel2 = ResponseNoce.ChildNodes[0].ChildNodes.Count;
+                InnerCountLevel2 = ResponseNode.ChildNodes[0].ChildNodes.Count;
                 RetVal = new string[InnerCountLevel1, InnerCountLevel2];
                 for (int i = 0; i <= InnerCountLevel1 - 1; i++)
                 {
@@ -240,63 +240,63 @@ namespace EPOWSMetastorm
                         try
                         {
                             // An empty element gives an empty string, not null.
-                            if (ResponseNoce.ChildNodes[i].ChildNodes[j].HasChildNodes == false)
+                            if (ResponseNode.ChildNodes[i].ChildNodes[j].HasChildNodes == false)
                             {
                                 RetVal[i, j + rowShift] = "";
                                 continue;
                             }
                             // A text first child marks a plain value. Any other first child is
                             // treated as a nested element that is spread across columns.
-                            if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[0].Name == "#text")
+                            if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[0].Name == "#text")
                             {
                                 //Simple type                                
-                                tempStr = ResponseNoce.ChildNodes[i].ChildNodes[j].InnerText;
+                                tempStr = ResponseNode.ChildNodes[i].ChildNodes[j].InnerText;
                                 RetVal[i, j + rowShift] = tempStr;
                                 continue;
                             }
                             else
                             {
                                 //complex type, add width to the table in size of element                              
-                                int subcount1 = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1;
+                                int subcount1 = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1;
                                 if (RetVal.GetLength(1) < (InnerCountLevel2 + rowShift + subcount1))
                                 { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + rowShift + subcount1); }
                                 // columns after a nested element move right by the width it added
                                 int subShift = 0;
-                                for (int k = 0; k <= ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1; k++)
+                                for (int k = 0; k <= ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1; k++)
                                 {
                                     try
                                     {
-                                        if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].HasChildNodes == false)
+                                        if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].HasChildNodes == false)
                                         {
                                             RetVal[i, j + rowShift + k + subShift] = "";
                                             continue;
                                         }
-                                        if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[0].Name == "#text")
+                                        if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[0].Name == "#text")
                                         {
                                             //simple type
-                                            tempStr = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].InnerText;
+                                            tempStr = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].InnerText;
                                             RetVal[i, j + rowShift + k + subShift] = tempStr;
                                             continue;
                                         }
                                         else
                                         {
                                             //complex type, add width to the table in size of element                              
-                                            int subcount2 = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1;
+                                            int subcount2 = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1;
                                             if (RetVal.GetLength(1) < (InnerCountLevel2 + rowShift + subcount1 + subShift + subcount2))
                                             { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + rowShift + subcount1 + subShift + subcount2); }
-                                            for (int l = 0; l <= ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1; l++)
+                                            for (int l = 0; l <= ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1; l++)
                                             {
                                                 try
                                                 {
-                                                    if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].HasChildNodes == false)
+                                                    if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].HasChildNodes == false)
                                                     {
                                                         RetVal[i, j + rowShift + k + subShift + l] = "";
                                                         continue;
                                                     }
-                                                    if (ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].ChildNodes[0].Name == "#text")
+                                                    if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].ChildNodes[0].Name == "#text")
                                                     {
                                                         //simple type
-                                                        tempStr = ResponseNoce.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].InnerText;
+                                                        tempStr = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].InnerText;
                                                         RetVal[i, j + rowShift + k + subShift + l] = tempStr;
                                                     }
                                                 }
@@ -388,11 +388,11 @@ namespace EPOWSMetastorm
                 myns.AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
                 myns.AddNamespace("a", "http://tempuri.org");
                 XmlNode TemplateNode = null;
-                XmlNode ResponseNoce = null;
-                RekurziveNamespaceFind(destDOC, ref myns);
+                XmlNode ResponseNode = null;
+                RecursiveNamespaceFind(destDOC, ref myns);
                 for (int i = 0; i <= destDOC.ChildNodes.Count - 1; i++)
                 {
-                    RekurziveNamespaceFind(destDOC.ChildNodes[i], ref myns);
+                    RecursiveNamespaceFind(destDOC.ChildNodes[i], ref myns);
                 }
                 // The search starts at the SOAP body when the template has one, and otherwise at
                 // the document root.
@@ -419,7 +419,7 @@ namespace EPOWSMetastorm
         /// Registers each attribute of each element as a prefix, with the attribute value as the
         /// URI. The search descends only into elements that carry no attributes.
         /// </summary>
-        private static XmlNode RekurziveNamespaceFind(XmlNode input, ref XmlNamespaceManager mynamespace)
+        private static XmlNode RecursiveNamespaceFind(XmlNode input, ref XmlNamespaceManager mynamespace)
         {
             //Creates all prefixes possible defined in xml header to work with XPath with 'select'
             try
@@ -438,7 +438,7 @@ namespace EPOWSMetastorm
                     }
                     else if (input.ChildNodes[i].ChildNodes.Count >= 1)
                     {
-                        RekurziveNamespaceFind(input.ChildNodes[i], ref mynamespace);
+                        RecursiveNamespaceFind(input.ChildNodes[i], ref mynamespace);
                     }
                 }
 
