@@ -25,7 +25,7 @@ namespace EPOWSMetastorm
             string prefix;
             string postfix;
             string postfix_prefix;
-            ArrayList AL;
+            ArrayList record;
             // The column order in the SELECT list must match the cell order in each data line,
             // because both are read by the same index col.
             fields = ParseSQL(SQL);
@@ -39,7 +39,7 @@ namespace EPOWSMetastorm
             //rows by records------------------------------------------
             for (int row = 0; row <= records.Count - 1; row++)
             {
-                AL = (ArrayList)records[row];
+                record = (ArrayList)records[row];
                 //Add Row to XML
                 retval = retval + "<" + RowName.ToString().Trim() + ">";
                 //define initial values for item cicle
@@ -47,7 +47,7 @@ namespace EPOWSMetastorm
                 postfix = "";
                 postfix_prefix = "";
                 //Creates columns by fields-------------------
-                for (int col = 0; col <= AL.Count - 1; col++)
+                for (int col = 0; col <= record.Count - 1; col++)
                 {
                     //Parsing Header for COMPLEX (optional) TYPES----------------
                     if (fields[col].ToString().Trim().IndexOf("#") > -1)
@@ -65,19 +65,19 @@ namespace EPOWSMetastorm
                         }
                         retval = retval + "<" + header[1].Trim() + ">";
                         //Add the value to the field
-                        retval += System.Security.SecurityElement.Escape(AL[col].ToString().Trim());
+                        retval += System.Security.SecurityElement.Escape(record[col].ToString().Trim());
                         retval = retval + "</" + header[1].Trim() + ">";
                         //check for the last record of table type, before switch tio the new type // must see the next field
                         string[] last;
                         //we have to initialize cos its compains in case of nonexistance.
                         last = new string[2]; last[0] = "";
-                        if (col + 1 < AL.Count)
+                        if (col + 1 < record.Count)
                         {
                             last = fields[col + 1].ToString().Split('#');
                         }
                         // The group is closed when the next field belongs to another group or is a
                         // plain column. Only adjacent columns of the same group share one wrapper.
-                        if ((col == AL.Count - 1) | (last[0].Trim() != header[0].Trim()))
+                        if ((col == record.Count - 1) | (last[0].Trim() != header[0].Trim()))
                         {
                             retval += postfix;
                             postfix_prefix = "";
@@ -92,7 +92,7 @@ namespace EPOWSMetastorm
                         //isimple type
                         retval = retval + "<" + fields[col].ToString().Trim() + ">";
                         //Add the value to the field
-                        retval += System.Security.SecurityElement.Escape(AL[col].ToString().Trim());
+                        retval += System.Security.SecurityElement.Escape(record[col].ToString().Trim());
                         retval = retval + "</" + fields[col].ToString().Trim() + ">";
                     }
                 }
@@ -136,30 +136,30 @@ namespace EPOWSMetastorm
         /// </summary>
         private static ArrayList ParseSQL(string SQL)
         {
-            int dot1;
-            int dot2;
-            string strin;
-            System.Collections.ArrayList rows = new ArrayList();
-            dot1 = SQL.ToUpper().IndexOf("SELECT");
-            dot2 = Regex.Match(SQL, @"\bFROM\b", RegexOptions.IgnoreCase).Index;
+            int start;
+            int end;
+            string text;
+            System.Collections.ArrayList fields = new ArrayList();
+            start = SQL.ToUpper().IndexOf("SELECT");
+            end = Regex.Match(SQL, @"\bFROM\b", RegexOptions.IgnoreCase).Index;
             // The value 6 is the length of "SELECT". The search is case-insensitive, but SELECT
             // must come before FROM.
-            strin = SQL.Substring(dot1 + 6, dot2 - dot1 - 6).Trim();
-            string[] retval = strin.Split(',');
-            for(int i=0;i<= retval.Length-1;i++)
+            text = SQL.Substring(start + 6, end - start - 6).Trim();
+            string[] columns = text.Split(',');
+            for(int i=0;i<= columns.Length-1;i++)
             {
-                strin = retval[i];
+                text = columns[i];
                 // For an alias, only the text after " AS" and a space is kept. For example, "t.ID AS OrderId"
                 // gives " OrderId", and the caller trims it.
-                dot1 = strin.ToUpper().IndexOf(" AS ");
-                if (dot1 != -1)
+                start = text.ToUpper().IndexOf(" AS ");
+                if (start != -1)
                 {
-                    strin = strin.Substring(dot1 + 3);
+                    text = text.Substring(start + 3);
                 }
-                rows.Add(strin);
+                fields.Add(text);
 
             }
-            return rows;
+            return fields;
         }
         /// <summary>
         /// Removing '\r' first lets CRLF and LF input both give clean lines. Returns null when
@@ -234,7 +234,7 @@ namespace EPOWSMetastorm
                 RetVal = new string[InnerCountLevel1, InnerCountLevel2];
                 for (int i = 0; i <= InnerCountLevel1 - 1; i++)
                 {
-                    int rowShift = 0;
+                    int columnShift = 0;
                     for (int j = 0; j <= InnerCountLevel2 - 1; j++)
                     {
                         try
@@ -242,7 +242,7 @@ namespace EPOWSMetastorm
                             // An empty element gives an empty string, not null.
                             if (ResponseNode.ChildNodes[i].ChildNodes[j].HasChildNodes == false)
                             {
-                                RetVal[i, j + rowShift] = "";
+                                RetVal[i, j + columnShift] = "";
                                 continue;
                             }
                             // A text first child marks a plain value. Any other first child is
@@ -251,15 +251,15 @@ namespace EPOWSMetastorm
                             {
                                 //Simple type                                
                                 tempStr = ResponseNode.ChildNodes[i].ChildNodes[j].InnerText;
-                                RetVal[i, j + rowShift] = tempStr;
+                                RetVal[i, j + columnShift] = tempStr;
                                 continue;
                             }
                             else
                             {
                                 //complex type, add width to the table in size of element                              
                                 int subcount1 = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1;
-                                if (RetVal.GetLength(1) < (InnerCountLevel2 + rowShift + subcount1))
-                                { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + rowShift + subcount1); }
+                                if (RetVal.GetLength(1) < (InnerCountLevel2 + columnShift + subcount1))
+                                { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + columnShift + subcount1); }
                                 // columns after a nested element move right by the width it added
                                 int subShift = 0;
                                 for (int k = 0; k <= ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes.Count - 1; k++)
@@ -268,43 +268,43 @@ namespace EPOWSMetastorm
                                     {
                                         if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].HasChildNodes == false)
                                         {
-                                            RetVal[i, j + rowShift + k + subShift] = "";
+                                            RetVal[i, j + columnShift + k + subShift] = "";
                                             continue;
                                         }
                                         if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[0].Name == "#text")
                                         {
                                             //simple type
                                             tempStr = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].InnerText;
-                                            RetVal[i, j + rowShift + k + subShift] = tempStr;
+                                            RetVal[i, j + columnShift + k + subShift] = tempStr;
                                             continue;
                                         }
                                         else
                                         {
                                             //complex type, add width to the table in size of element                              
                                             int subcount2 = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1;
-                                            if (RetVal.GetLength(1) < (InnerCountLevel2 + rowShift + subcount1 + subShift + subcount2))
-                                            { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + rowShift + subcount1 + subShift + subcount2); }
+                                            if (RetVal.GetLength(1) < (InnerCountLevel2 + columnShift + subcount1 + subShift + subcount2))
+                                            { RetVal = ResizeArray(RetVal, InnerCountLevel1, InnerCountLevel2 + columnShift + subcount1 + subShift + subcount2); }
                                             for (int l = 0; l <= ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes.Count - 1; l++)
                                             {
                                                 try
                                                 {
                                                     if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].HasChildNodes == false)
                                                     {
-                                                        RetVal[i, j + rowShift + k + subShift + l] = "";
+                                                        RetVal[i, j + columnShift + k + subShift + l] = "";
                                                         continue;
                                                     }
                                                     if (ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].ChildNodes[0].Name == "#text")
                                                     {
                                                         //simple type
                                                         tempStr = ResponseNode.ChildNodes[i].ChildNodes[j].ChildNodes[k].ChildNodes[l].InnerText;
-                                                        RetVal[i, j + rowShift + k + subShift + l] = tempStr;
+                                                        RetVal[i, j + columnShift + k + subShift + l] = tempStr;
                                                     }
                                                 }
                                                 catch (Exception exp)
                                                 {
                                                     // A failed cell stays null, so the table keeps its
                                                     // shape and no error text passes as a value.
-                                                    RetVal[i, j + rowShift + k + subShift + l] = null;
+                                                    RetVal[i, j + columnShift + k + subShift + l] = null;
                                                     continue;
                                                 }
                                             }
@@ -314,17 +314,17 @@ namespace EPOWSMetastorm
                                     }
                                     catch (Exception exp)
                                     {
-                                        RetVal[i, j + rowShift + k + subShift] = null;
+                                        RetVal[i, j + columnShift + k + subShift] = null;
                                         continue;
                                     }
                                 }
-                                rowShift += subcount1 + subShift;
+                                columnShift += subcount1 + subShift;
                             }
 
                         }
                         catch (Exception exp)
                         {
-                            RetVal[i, j + rowShift] = null;
+                            RetVal[i, j + columnShift] = null;
                             continue;
                         }
                     }
@@ -368,7 +368,7 @@ namespace EPOWSMetastorm
                 string nodeName;
                 int stop;
                 // Starts with 99 slots, and ClearValues doubles them whenever a pair would not fit.
-                string[] arr1 = new string[99];
+                string[] pairs = new string[99];
                 TemplateXML = TemplateXML.Replace("xmlns=\"urn:sap-com:document:sap:rfc:functions\"", "xmlns:m0=\"urn:sap-com:document:sap:rfc:functions\"");
                 ResponseXML = ResponseXML.Replace("xmlns=\"urn:sap-com:document:sap:rfc:functions\"", "xmlns:m0=\"urn:sap-com:document:sap:rfc:functions\"");
                 TemplateXML = TemplateXML.Replace("xmlns=", "xmlns:a=");
@@ -401,12 +401,12 @@ namespace EPOWSMetastorm
                 {
                     TemplateNode = srcDOC.SelectSingleNode("/");
                 }
-                ClearValues(TemplateNode, ref arr1, ref k, destDOC, myns);
+                ClearValues(TemplateNode, ref pairs, ref k, destDOC, myns);
                 // Only the k filled slots are copied, so the result length is always even.
                 ReturnString = new string[k];
                 for (int i = 0; i <= k - 1; i++)
                 {
-                    ReturnString[i] = arr1[i];
+                    ReturnString[i] = pairs[i];
                 }
                 return ReturnString;
             }
@@ -518,30 +518,30 @@ namespace EPOWSMetastorm
         {
             try
             {
-                XmlNode zero;
-                zero = node;
-                string ReturnValue;
-                ReturnValue = "";
-                ArrayList arr1 = new System.Collections.ArrayList();
+                XmlNode current;
+                current = node;
+                string path;
+                path = "";
+                ArrayList names = new System.Collections.ArrayList();
                 // The walk stops at the document node, so the path starts at the root element.
-                while (zero != null)
+                while (current != null)
                 {
-                    if (zero.Name != "#document")
+                    if (current.Name != "#document")
                     {
-                        arr1.Add(zero.Name);
-                        zero = zero.ParentNode;
+                        names.Add(current.Name);
+                        current = current.ParentNode;
                     }
                     else
                     {
-                        zero = null;
+                        current = null;
                     }
                 }
-                for (int i = arr1.Count -1 ; i >= 0; i--)
+                for (int i = names.Count -1 ; i >= 0; i--)
                 {
-                    ReturnValue = ReturnValue + "/" + (string)arr1[i];
+                    path = path + "/" + (string)names[i];
                 }
                 XmlNode ReturnNode;
-                ReturnNode = ResponseXMLDocument.SelectSingleNode(ReturnValue,mynamespace);
+                ReturnNode = ResponseXMLDocument.SelectSingleNode(path,mynamespace);
                 // When the path is missing from the response, or cannot be read, the value is null.
                 return ReturnNode.InnerText;
             }
