@@ -203,8 +203,6 @@ namespace EPOWSMetastorm
                 srcDOC = new XmlDocument();
                 srcDOC.LoadXml(ResponseXML);
                 XmlNode ResponseNode = null;
-                //Detection of root element
-                XmlNode RootElement = null;
                 XmlNamespaceManager myns;
                 myns = new XmlNamespaceManager(srcDOC.NameTable);
                 myns.AddNamespace("soap", "http://schemas.xmlsoap.org/soap/envelope/");
@@ -343,7 +341,6 @@ namespace EPOWSMetastorm
         /// </summary>
         public static string[,] ResizeArray(Array oldArray, int newX, int newY)
         {
-            int dim = oldArray.Length;
             string[,] newArray = new string[newX, newY];
             for (int x = 0; x < Math.Min(oldArray.GetLength(0), newX); x++)
             {
@@ -362,11 +359,6 @@ namespace EPOWSMetastorm
                 string[] ReturnString;
                 //count of created items
                 int k = 0;
-                string valueTemp;
-                string valueTemp2;
-                string valueTemp3;
-                string nodeName;
-                int stop;
                 // Starts with 99 slots, and ClearValues doubles them whenever a pair would not fit.
                 string[] pairs = new string[99];
                 TemplateXML = TemplateXML.Replace("xmlns=\"urn:sap-com:document:sap:rfc:functions\"", "xmlns:m0=\"urn:sap-com:document:sap:rfc:functions\"");
@@ -388,7 +380,6 @@ namespace EPOWSMetastorm
                 myns.AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
                 myns.AddNamespace("a", "http://tempuri.org");
                 XmlNode TemplateNode = null;
-                XmlNode ResponseNode = null;
                 RecursiveNamespaceFind(destDOC, ref myns);
                 for (int i = 0; i <= destDOC.ChildNodes.Count - 1; i++)
                 {
@@ -465,9 +456,6 @@ namespace EPOWSMetastorm
             {
                 int count = input.ChildNodes.Count;
                 string valueTemp;
-                string valueTemp2;
-                string valueTemp3;
-                string nodeName;
 
                 for (int i = 0; i <= count - 1; i++)
                 {
@@ -482,7 +470,6 @@ namespace EPOWSMetastorm
                             // Every bracket is removed, so "[ORDER]" becomes "ORDER".
                             valueTemp = valueTemp.Replace("[", "");
                             valueTemp = valueTemp.Replace("]", "");
-                            nodeName = input.ChildNodes[i].Name;
                             if (k + 2 > arrayValue.Length)
                             {
                                 Array.Resize(ref arrayValue, arrayValue.Length * 2);
