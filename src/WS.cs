@@ -41,7 +41,7 @@ namespace EPOWSMetastorm
             {
                 record = (ArrayList)records[row];
                 //Add Row to XML
-                retval = retval + "<" + RowName.ToString().Trim() + ">";
+                retval = retval + "<" + RowName.Trim() + ">";
                 //define initial values for item cicle
                 prefix = "";
                 postfix = "";
@@ -96,12 +96,12 @@ namespace EPOWSMetastorm
                         retval = retval + "</" + fields[col].ToString().Trim() + ">";
                     }
                 }
-                retval = retval + "</" + RowName.ToString().Trim() + ">";
+                retval = retval + "</" + RowName.Trim() + ">";
             }
             //End Defining Table
             if (TableName != "")
             {
-                retval = retval + "</" + TableName.ToString().Trim() + ">";
+                retval = retval + "</" + TableName.Trim() + ">";
             }
             return retval;
         }
@@ -525,7 +525,7 @@ namespace EPOWSMetastorm
                 }
                 for (int i = names.Count -1 ; i >= 0; i--)
                 {
-                    path = path + "/" + (string)names[i];
+                    path = path + "/" + names[i];
                 }
                 XmlNode ReturnNode;
                 ReturnNode = ResponseXMLDocument.SelectSingleNode(path,mynamespace);
